@@ -544,7 +544,7 @@ namespace NorleLio.NET.NetRepairWin.CyberPHP_Dynamic
         private void btnRepair_Click(object sender, EventArgs e)
         {
             // 1. 权限校验：非管理员提示并阻断
-            if (!NorleLio_nettoolsunit.IsAdmin())
+            if (!IsAdmin())
             {
                 MessageBox.Show(
                     "当前不是管理员身份，修复命令执行会失败！\r\n请右键程序 → 以管理员身份运行",
