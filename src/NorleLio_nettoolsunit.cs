@@ -18,11 +18,13 @@ namespace NorleLio.NET.NetRepairWin.CyberPHP_Dynamic
         private const string HostsPath = EtcDir + @"\hosts";
         private const string InternetSettingsKey = @"Software\Microsoft\Windows\CurrentVersion\Internet Settings";
         // 默认HOSTS内容：只有注释和localhost
-        private const string DefaultHosts =
-            "# HOSTS 文件：把主机名映射到IP地址，每行一条，# 开头为注释。\r\n" +
-            "# 默认只含 localhost。\r\n" +
-            "127.0.0.1       localhost\r\n" +
-            "::1             localhost\r\n";
+        private static readonly string[] DefaultHosts =
+        {
+            "# HOSTS 文件：把主机名映射到IP地址，每行一条，# 开头为注释。",
+            "# 默认只含 localhost。",
+            "127.0.0.1       localhost",
+            "::1             localhost"
+        };
 
         #region 检测
         // 至少有一块已启用的有线或无线网卡
@@ -154,7 +156,7 @@ namespace NorleLio.NET.NetRepairWin.CyberPHP_Dynamic
         {
             string path = Environment.ExpandEnvironmentVariables(HostsPath);
             Directory.CreateDirectory(Environment.ExpandEnvironmentVariables(EtcDir));
-            File.WriteAllText(path, DefaultHosts);
+            File.WriteAllLines(path, DefaultHosts);
         }
 
         public static void RepairBrowserProxy()
