@@ -60,7 +60,7 @@ namespace NetRepairWin.Tests
             {
                 Ui.Click(app, "btnStartCheck");
                 Ui.Click(app, "btnCancelCheck");
-                string[] rows = Ui.Diagnose(app);
+                string[] rows = Ui.Finish(app);
                 Assert.Equal("诊断已手动取消", Ui.Field<Label>(app, "lblStatus").Text);
                 Assert.Equal("待检测", rows[7]);
             }

@@ -82,6 +82,12 @@ namespace NetRepairWin.Tests
         public static string[] Diagnose(APP app)
         {
             Click(app, "btnStartCheck");
+            return Finish(app);
+        }
+
+        // 等后台检测结束，返回各行状态
+        public static string[] Finish(APP app)
+        {
             BackgroundWorker worker = Field<BackgroundWorker>(app, "bgWorkerNetCheck");
             Xunit.Assert.True(PumpUntil(() => !worker.IsBusy));
             Application.DoEvents();
