@@ -22,20 +22,39 @@ namespace NetRepairWin.Tests
             }
         }
 
+        // 与 Program.Main 一样运行 APP；2 秒后仍在运行就关闭窗口并返回 true
+        private static bool RunAsMain(LicenceServer server, StringBuilder captions, Action<Form> answer)
+        {
+            bool stayed = false;
+            using (Ui.AnswerDialogs(captions, answer))
+            {
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", server.Port);
+                using (APP app = new APP())
+                {
+                    Timer guard = new Timer { Interval = 2000 };
+                    guard.Tick += (s, e) => { guard.Stop(); stayed = app.Visible; app.Close(); };
+                    guard.Start();
+                    Application.Run(app);
+                    guard.Stop();
+                }
+            }
+            return stayed;
+        }
+
         [Fact]
         public void LicenceRequestCarriesClientAndOtherReplyKeepsWindow()
         {
+            StringBuilder captions = new StringBuilder();
             using (LicenceServer server = new LicenceServer("anything else"))
-            using (APP app = Ui.NewApp(server))
             {
+                Assert.True(RunAsMain(server, captions, f => f.Close()));
                 string line = Uri.UnescapeDataString(server.RequestLine);
                 Assert.StartsWith("GET http://", line);
                 Assert.Contains("&software=东方NorleLioNetRepairWin", line);
                 Assert.Contains("&client_mac=" + MacHelper.GetFirstPhysicalMac() + "&", line);
                 Assert.Contains("&client_sn=" + CyberinLicHelper.Get() + " ", line);
-                Assert.False(app.IsDisposed);
-                Assert.True(app.Visible);
             }
+            Assert.Equal("", captions.ToString());
         }
 
         [Fact]
@@ -44,23 +63,13 @@ namespace NetRepairWin.Tests
             StringBuilder captions = new StringBuilder();
             string shownSerial = null;
             using (LicenceServer server = new LicenceServer("wlzc_close"))
-            using (Ui.AnswerDialogs(captions, f =>
             {
-                foreach (Control c in f.Controls)
-                    if (c is TextBox) shownSerial = c.Text;
-                f.AcceptButton.PerformClick();
-            }))
-            {
-                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", server.Port);
-                // 与 Program.Main 相同：消息循环应立即结束
-                using (APP app = new APP())
+                Assert.False(RunAsMain(server, captions, f =>
                 {
-                    Timer guard = new Timer { Interval = 20000 };
-                    guard.Tick += (s, e) => { guard.Stop(); app.Close(); shownSerial = "still running"; };
-                    guard.Start();
-                    Application.Run(app);
-                    guard.Stop();
-                }
+                    foreach (Control c in f.Controls)
+                        if (c is TextBox) shownSerial = c.Text;
+                    f.AcceptButton.PerformClick();
+                }));
             }
             Assert.Equal("使用期限结束|", captions.ToString());
             Assert.Equal(CyberinLicHelper.Get(), shownSerial);
