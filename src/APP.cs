@@ -526,11 +526,13 @@ namespace NorleLio.NET.NetRepairWin.CyberPHP_Dynamic
         {
             try
             {
-                Ping ping = new Ping();
-                // 1000 ms timeout. Exceptions, for example when name resolution fails, are treated
-                // the same as no reply.
-                PingReply reply = ping.Send("www.baidu.com", 1000);
-                return reply.Status == IPStatus.Success;
+                using (Ping ping = new Ping())
+                {
+                    // 1000 ms timeout. Exceptions, for example when name resolution fails, are treated
+                    // the same as no reply.
+                    PingReply reply = ping.Send("www.baidu.com", 1000);
+                    return reply.Status == IPStatus.Success;
+                }
             }
             catch
             {
