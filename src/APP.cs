@@ -198,7 +198,7 @@ namespace NorleLio.NET.NetRepairWin.CyberPHP_Dynamic
             this.lblStatus.Size = new System.Drawing.Size(80, 17);
             this.lblStatus.Text = "就绪";
 
-            // 新增修复按钮
+            // 修复按钮
             this.btnRepair = new Button();
             this.btnRepair.Location = new System.Drawing.Point(320, 24);
             this.btnRepair.Name = "btnRepair";
@@ -238,7 +238,7 @@ namespace NorleLio.NET.NetRepairWin.CyberPHP_Dynamic
             this.PerformLayout();
             ShowIcon = false;    // 不显示图标，没有小图标
 
-            // 关键：把整个窗体背景色直接设成淡蓝色
+            // 窗体背景色设为淡蓝色
             this.BackColor = Color.FromArgb(229, 241, 251);
 
         }
