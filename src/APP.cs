@@ -222,7 +222,6 @@ namespace NorleLio.NET.NetRepairWin.CyberPHP_Dynamic
 
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 15F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(772, 445);
             this.Controls.Add(this.listViewNet);
             this.Controls.Add(this.btnStartCheck);
             this.Controls.Add(this.btnCancelCheck);
